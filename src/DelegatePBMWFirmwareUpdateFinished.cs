@@ -1,0 +1,7 @@
+namespace RalvaTia
+{
+    /// <summary>
+    /// Takes no arguments, so handlers learn only that the update finished.
+    /// </summary>
+    public delegate void DelegatePBMWFirmwareUpdateFinished();
+}
