@@ -87,6 +87,8 @@ namespace RalvaTia
             public static byte PEDALS = 0x06;
         };
 
+        public enum USB_ADAPTER { LOWER, UPPER, PODIUM_DSQ };
+
         //--- Device general
         public uint SteeringWheelType
         {
@@ -240,7 +242,7 @@ namespace RalvaTia
         {
             // The video version is read only by EufeUsbSwVersionGet, so it stays zero until that
             // runs.
-            get { return UtilFirmwareVersion.IsLatestFirmwareVersion(m_FSFirmwareVersionEufeSWVideo, LatestFirmwareVersionWheelRimVideo); }
+            get { return UtilFirmwareVersion.IsLatestFirmwareVersion(m_FSFirmwareVersionEufeSWVideo, LatestFirmwareVersionWheelRimVideo, true); }
         }
 
         public bool IsFirmwareVersionWheelRimButtonModuleUpdated

@@ -437,7 +437,7 @@ namespace RalvaTia
         /// Same contract as the QR reader. The flags choose both the updater argument and the
         /// registry value that is read back.
         /// </summary>
-        public static bool EufeSwFirmwareVersionGet(ref JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempSwVer, bool IsExtension, bool IsSwVideo, bool IsViaUsbSw = false)
+        public static bool EufeSwFirmwareVersionGet(ref JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempSwVer, bool IsExtension = false, bool IsSwVideo = false, bool IsViaUsbSw = false)
         {
             UtilLogger.Log("Util::EufeSwFirmwareVersionGet IsExtension: " + IsExtension.ToString(), true);
 

@@ -126,7 +126,7 @@ namespace RalvaTia
         /// <summary>
         /// Get the steering wheel rim product name from RimType or ButtonModuleType
         /// </summary>
-        public static string WheelRimProductNameGet(uint RimType, uint ButtonModuleType, bool bModuleOnly, bool bSteeringWheelOnly)
+        public static string WheelRimProductNameGet(uint RimType, uint ButtonModuleType = 0, bool bModuleOnly = false, bool bSteeringWheelOnly = false)
         {
             // Rim can be in unknown state at this moment so we manage this case manually
             // In this case we cannot take the module type as no module can be compatible with
@@ -326,7 +326,7 @@ namespace RalvaTia
         /// <summary>
         /// Get the corresponding wheel rim picture
         /// </summary>
-        public static string PicWheelRimGet(uint RimType, uint SteeringWheelModuleType, bool IsWheelRimButtonModuleCompatible, bool bButtonModuleIgnore = false)
+        public static string PicWheelRimGet(uint RimType, uint SteeringWheelModuleType = 0, bool IsWheelRimButtonModuleCompatible = false, bool bButtonModuleIgnore = false)
         {
             // The module picture wins only when the rim is module compatible and the caller has
             // not asked to ignore the module. A module type below MAX other than PBME or PBMR

@@ -4,7 +4,7 @@ using System.Xml;
 using System.Web.Helpers;
 using System.Windows;
 using System.Windows.Media.Effects;
-using WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
+using static WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
 
 namespace RalvaTia
 {
@@ -13,6 +13,8 @@ namespace RalvaTia
     /// </summary>
     public static class UtilFirmwareVersion
     {
+        public const int MAX_USB_ADAPTER = 3;
+
         #region Private variables
         /// <summary>
         /// The latest versions below are filled by LatestFirmwareVersionRead. Until it has run,

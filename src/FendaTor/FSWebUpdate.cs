@@ -9,7 +9,6 @@ using System.Web.Helpers;
 
 namespace FendaTor
 {	
-	public delegate void	DelegateFirmwareUpdateDetected	();
 		
     public class FSWebUpdate : INotifyPropertyChanged
     {

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RalvaTia
+{
+    public partial class App : Application
+    {
+    }
+}
