@@ -44,7 +44,7 @@ namespace FendaTor
 					System.Net.ServicePointManager.Expect100Continue = true;
 					// These settings are process-wide and restrict later connections to TLS 1.2.
 					System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;					
-					jsonContent = webClient.DownloadString("https://downloads.example/links.json?raw=1");
+					jsonContent = webClient.DownloadString(Util.RegistryValueGet("SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel", "WebUpdateUrl") as string ?? "https://downloads.example/links.json?raw=1");
 					byte[] byteContent = Encoding.Default.GetBytes(jsonContent);
 					contentInUTF8 = Encoding.UTF8.GetString(byteContent);
 				}
