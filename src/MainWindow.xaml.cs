@@ -77,6 +77,7 @@ namespace RalvaTia
                 Util.UtilExistingInstanceShow();
 
                 System.Windows.Application.Current.Shutdown();
+                Close();
                 return;
             }
 
