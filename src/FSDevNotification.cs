@@ -81,7 +81,7 @@ namespace RalvaTia
 
             // A zero handle means registration failed. The flag 0 above requests messages to a
             // window handle.
-            if (hDeviceInterface.ToInt32() == IntPtr.Zero.ToInt32())
+            if (hDeviceInterface == IntPtr.Zero)
             {
                 bSucess = false;
             }
@@ -221,7 +221,7 @@ namespace RalvaTia
             // call API to subscribe for notification
             hDevicehandle = Win32.RegisterDeviceNotification(hMainForm, buffer, 0);
 
-            if (hDevicehandle.ToInt32() == IntPtr.Zero.ToInt32())
+            if (hDevicehandle == IntPtr.Zero)
             {
                 bResult = false;
             }

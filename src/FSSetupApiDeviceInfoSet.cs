@@ -23,8 +23,9 @@ namespace RalvaTia
         {
            m_hDeviceInfoSet = Win32.SetupDiGetClassDevs(ref GuidSetupClass, IntPtr.Zero, 
                                                          IntPtr.Zero, flags);
-           if (IntPtr.Zero == m_hDeviceInfoSet)
+           if (IntPtr.Zero == m_hDeviceInfoSet || new IntPtr(-1) == m_hDeviceInfoSet)
            {
+             m_hDeviceInfoSet = IntPtr.Zero;
              return false;
            }
 
@@ -110,16 +111,17 @@ namespace RalvaTia
                 IntPtr pDevicePathName = new IntPtr(buffer.ToInt64() + 4);
                 devicePathName[nCount] = Marshal.PtrToStringAuto(pDevicePathName);
 
-                
-                if (buffer != IntPtr.Zero)
-                {
-                  Marshal.FreeHGlobal(buffer);
-                }
-
                 bResult = true;
               }
               catch (Exception)
               {
+              }
+              finally
+              {
+                if (buffer != IntPtr.Zero)
+                {
+                  Marshal.FreeHGlobal(buffer);
+                }
               }
 
             }

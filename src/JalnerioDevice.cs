@@ -664,6 +664,7 @@ namespace RalvaTia
             // meaning of the USB_ADAPTER indices. A non-matching device is released, and its slot
             // is reused on the next pass. If the walk ends before the cap, the next free slot is
             // left holding IntPtr.Zero from the loop condition.
+            Array.Clear(IsDeviceUsbAdapterFound, 0, IsDeviceUsbAdapterFound.Length);
             while (IntPtr.Zero != (m_hDeviceUsbAdapter[adaptersFound] = JalnerioSdkLibAdapter.FSEnumerateInstance(index++, ref deviceInstance)))
             {
                 DeviceInfoGet(m_hDeviceUsbAdapter[adaptersFound], ref m_DeviceUsbAdapterInfo[adaptersFound]);
@@ -936,7 +937,7 @@ namespace RalvaTia
                         }
                     }
                 }
-                else
+                else if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL != DeviceInfo.Type)
                 {
                     DeviceInfo.u.Wheel.WheelExtInfo.FirmwareVersionPedals = DeviceInfo.FirmwareVersion;
                     string firmwareVersionText2 = string.Format("{0}.{1}.{2}.{3} Status:{4}", DeviceInfo.FirmwareVersion.Major, DeviceInfo.FirmwareVersion.Minor, DeviceInfo.FirmwareVersion.Patch, DeviceInfo.FirmwareVersion.Revision, DeviceInfo.FirmwareVersion.Status);

@@ -1481,7 +1481,11 @@ namespace RalvaTia
                 }
 
                 UtilLogger.Log("--------------------------------->> JalnerioDevice.CDC_MODE.MOTOR", true);
-                PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR);
+                if (!PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR))
+                {
+                    WaitScreenDisplay(false);
+                    return false;
+                }
                 m_bWheelBaseMotorGetsUpdated = true;
                 m_step++;
             }
@@ -1617,18 +1621,24 @@ namespace RalvaTia
                     UtilLogger.Log("PrivateStepWheelRimUpdate failed! false == DeviceConnectionCheck", true);
                     return false;
                 }
-                else if (m_Device.IsWheelRimButtonModuleConnected &&
+                else if (m_Device.IsWheelRimButtonModuleConnected && m_Device.IsWheelBaseButtonModuleUpdateCapable &&
                     !m_Device.IsFirmwareVersionWheelRimButtonModuleUpdated && !m_Device.IsBrokenBMRFw())
                 {
                     // Special case: Update Button Module immediately after Wheel Base FW update
                     UtilLogger.Log("PrivateStepWheelRimUpdate updating BME first...", true);
-                    PrivateStepWheelRimModuleUpdate(false);
+                    if (!PrivateStepWheelRimModuleUpdate(false))
+                    {
+                        return false;
+                    }
                 }
                 else if (!m_Device.IsFirmwareVersionPedalsUpdated)
                 {
                     // Special case: Update Pedals immediately after Wheel Base FW update
                     UtilLogger.Log("PrivateStepWheelRimUpdate updating Pedals first...", true);
-                    PrivateStepPedalsUpdate(m_Device.PedalsTypeGet(), false);
+                    if (!PrivateStepPedalsUpdate(m_Device.PedalsTypeGet(), false))
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
@@ -1930,6 +1940,7 @@ namespace RalvaTia
         private bool PrivateStepUsbAdapterUpdate(bool bStepWheelRimUpdateFinished = true)
         {
             UtilLogger.Log("PrivateStepUsbAdapterUpdate >>", true);
+            bool bUpdaterStarted = true;
             WaitScreenDisplay(true);
             for (int adapterIndex = 0; adapterIndex < 3; adapterIndex++)
             {
@@ -1952,6 +1963,7 @@ namespace RalvaTia
                 m_FirmwareManager.UsbAdapterModeSet(m_Device.UsbAdapterProductIdGet(adapterIndex));
                 if(!PrivateUsbAdapterUpdate(adapterIndex))
                 {
+                    bUpdaterStarted = false;
                     break;
                 }
                 RefreshFirmwareInfo();
@@ -1961,7 +1973,7 @@ namespace RalvaTia
 
             UtilLogger.Log("PrivateStepUsbAdapterUpdate <<", true);
 
-            if (!bStepWheelRimUpdateFinished) { return true; }
+            if (!bStepWheelRimUpdateFinished) { return bUpdaterStarted; }
 
             // auto continue to next device
             m_step++;
@@ -2388,13 +2400,26 @@ namespace RalvaTia
 
         private void VideoDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            int progress = e.ProgressPercentage + 1;
+            int progress = e.ProgressPercentage;
             pbrVideoFileDownload.Value = progress;
             txtDownloadProgress.Text = progress + "%";
         }
 
         private void VideoDownloadCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Cancelled || null != e.Error)
+            {
+                UtilLogger.Log("VideoDownloadCompleted failed! " + e.Error, true);
+                pnlVideoDownload.Visibility = Visibility.Collapsed;
+                if (FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_VIDEO_UPDATE == m_step)
+                {
+                    PrivateStepFinish();    // exit update
+                }
+                ManualControlsDisabled(false);
+                WaitScreenDisplay(false);
+                return;
+            }
+
             WaitScreenDisplay(true);
             // Start driver update
             m_EufeUsbSteeringUpdaterShow = false;

@@ -178,7 +178,7 @@ namespace RalvaTia
                         Win32.ShowWindowAsync(windowHandle, (int)Win32.ShowWindowCommands.Restore);
                     }
 
-                    Win32.ShowWindow(windowHandle, Win32.ShowWindowCommands.Restore);
+                    Win32.ShowWindow(windowHandle, Win32.ShowWindowCommands.Show);
                     Win32.SetForegroundWindow(windowHandle);
                     break;
                 }
@@ -200,10 +200,10 @@ namespace RalvaTia
 
             try
             {
-                RegistryKey key;
-                key = Registry.LocalMachine.OpenSubKey(@Subkey, true);
-                key.SetValue(Name, Value, valueKind);
-                key.Close();
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@Subkey, true))
+                {
+                    key.SetValue(Name, Value, valueKind);
+                }
             }
             catch (Exception e)
             {

@@ -114,7 +114,7 @@ namespace RalvaTia
         /// </summary>
         public static FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor(uint WheelType)
         {
-            if (FS_WHEEL_TYPE.DD10 == WheelType || FS_WHEEL_TYPE.DD20 == WheelType)
+            if (FS_WHEEL_TYPE.DD10 == WheelType || FS_WHEEL_TYPE.DD10_PS4 == WheelType || FS_WHEEL_TYPE.DD20 == WheelType)
             {
                 return LATEST_EBLDC_DD_FW;
             }

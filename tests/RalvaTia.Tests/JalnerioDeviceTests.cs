@@ -69,6 +69,17 @@ namespace RalvaTia.Tests
             Enumerate();
 
             Assert.True(m_Device.AllFirmwaresUpdated());
+
+            // Pedals on the base keep their own version, and an unplugged adapter is gone.
+            FS_DEVICE_INFO wheel = Devices[0];
+            wheel.u.Wheel.WheelBasePedalsType = FS_PEDALSTYPE.PODIUMPEDALS;
+            wheel.u.Wheel.WheelExtInfo.FirmwareVersionPedals = Version(1, 0, 4, 1);
+            Devices.Clear();
+            Devices.Add(wheel);
+            Enumerate();
+
+            Assert.Equal("1.0.4.1", m_Device.FirmwareVersionPedals);
+            Assert.Equal(new[] { false, false, false }, m_IsUsbAdapterFound);
         }
 
         [Fact]

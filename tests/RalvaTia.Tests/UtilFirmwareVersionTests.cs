@@ -75,6 +75,7 @@ namespace RalvaTia.Tests
         [InlineData(FS_WHEEL_TYPE.GENERIC, FS_WHEEL_BASETYPE.CSLDD, 1, 1, false)]
         [InlineData(FS_WHEEL_TYPE.DD10, FS_WHEEL_BASETYPE.PDD1, 0, 1, true)]
         [InlineData(FS_WHEEL_TYPE.DD10, FS_WHEEL_BASETYPE.PDD1, 1, 1, false)]
+        [InlineData(FS_WHEEL_TYPE.DD10_PS4, FS_WHEEL_BASETYPE.PDD1_PS4, 1, 1, false)]
         public void MotorRulesForGenericBasesAndOldBaseFirmware(uint wheelType, uint baseType, ushort baseRevision, ushort motorRevision, bool isUpdated)
         {
             using (new LatestVersionScope("LATEST_EBLDC_DD_FW", Version(1, 2, 0, 3)))
