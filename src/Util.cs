@@ -60,10 +60,9 @@ namespace RalvaTia
                             {
                                 foreach (string keyName in subKey.GetSubKeyNames())
                                 {
-                                    if (subKey.OpenSubKey(keyName).GetValue("DisplayName") != null)
+                                    using (RegistryKey key = subKey.OpenSubKey(keyName))
                                     {
-                                        using (RegistryKey key
-                                            = subKey.OpenSubKey(keyName))
+                                        if (key.GetValue("DisplayName") != null)
                                         {
                                             // Both names are compared in lower case, so the
                                             // display name match ignores case.
