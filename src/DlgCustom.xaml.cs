@@ -58,7 +58,7 @@ namespace RalvaTia
         txtWait.Text = "can proceed after " + iDelayToProceed.ToString() + " sec...";
         txtWait.Visibility = Visibility.Visible;
         m_iDelayToProceed = iDelayToProceed;
-        m_DispatcherTimer.Tick += new EventHandler(TimerRimChange_Tick);
+        m_DispatcherTimer.Tick += new EventHandler(TimerTick);
         m_DispatcherTimer.Interval = new TimeSpan(0, 0, 1);
         m_DispatcherTimer.Start();
 
@@ -101,7 +101,7 @@ namespace RalvaTia
       }
     }
 
-    private void TimerRimChange_Tick(object sender, EventArgs e)
+    private void TimerTick(object sender, EventArgs e)
     {
       // Only matters if a tick arrives with no delay set, because the timer is started only for a
       // delay above 0.

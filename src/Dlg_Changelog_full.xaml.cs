@@ -12,9 +12,9 @@ namespace RalvaTia
 		public DlgChangelogFull()
 		{
 			this.InitializeComponent();
-			string m_Content;
-			Util.ChangelogFullGet( out m_Content );
-			txtChangelog.Text = m_Content;
+			string content;
+			Util.ChangelogFullGet( out content );
+			txtChangelog.Text = content;
 		}
 
 		private void btnFinished_Click(object sender, RoutedEventArgs e)

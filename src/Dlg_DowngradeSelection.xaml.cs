@@ -34,7 +34,7 @@ namespace RalvaTia
 
 		private void lvwFirmwares_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			int SelctedIndex = (sender as ListView).SelectedIndex;
+			int selectedIndex = (sender as ListView).SelectedIndex;
 			object selectedItem = (sender as ListView).SelectedItem;
 
 			// Null when nothing is selected, so such a click does nothing.
@@ -51,8 +51,8 @@ namespace RalvaTia
 					UtilLogger.Log("DlgDowngradeSelection::lvwFirmwares_MouseLeftButtonUp MessageBoxResult.OK", true);
 					// Stored as a 1-based DWord before the dialog closes. Cancel in the prompt
 					// leaves the registry and both fields untouched.
-					Util.RegistryValueSet("SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel", "DowngradeLevel", (SelctedIndex + 1), RegistryValueKind.DWord);
-					m_DowngradeLevel = (SelctedIndex + 1);
+					Util.RegistryValueSet("SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel", "DowngradeLevel", (selectedIndex + 1), RegistryValueKind.DWord);
+					m_DowngradeLevel = (selectedIndex + 1);
 					DialogResult = true;
 				}
 			}

@@ -84,7 +84,7 @@ namespace RalvaTia
 				txtWait.Text = "can proceed after " + iDelayToProceed.ToString() + " sec...";
 				txtWait.Visibility = Visibility.Visible;
 				m_iDelayToProceed = iDelayToProceed;
-				m_DispatcherTimer.Tick += TimerRimChange_Tick;
+				m_DispatcherTimer.Tick += TimerTick;
 				m_DispatcherTimer.Interval = new TimeSpan(0, 0, 1);
 				m_DispatcherTimer.Start();
 				btnOptionLeft.IsEnabled = false;
@@ -114,7 +114,7 @@ namespace RalvaTia
 			}
 		}
 
-		private void TimerRimChange_Tick(object sender, EventArgs e)
+		private void TimerTick(object sender, EventArgs e)
 		{
 			if (m_iDelayToProceed == 0) { return; }
 

@@ -925,8 +925,8 @@ namespace RalvaTia
                         {
                             DeviceInfo.FirmwareVersion = firmwareVersion;
 
-                            string firmwareVersionText2 = string.Format("{0}.{1}.{2}.{3} Status:{4}", firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Patch, firmwareVersion.Revision, firmwareVersion.Status);
-                            UtilLogger.Log("Firmware Version Eufe Pedals > " + firmwareVersionText2, true);
+                            string firmwareVersionText = string.Format("{0}.{1}.{2}.{3} Status:{4}", firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Patch, firmwareVersion.Revision, firmwareVersion.Status);
+                            UtilLogger.Log("Firmware Version Eufe Pedals > " + firmwareVersionText, true);
 
                             break;
                         }
@@ -940,8 +940,8 @@ namespace RalvaTia
                 else if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL != DeviceInfo.Type)
                 {
                     DeviceInfo.u.Wheel.WheelExtInfo.FirmwareVersionPedals = DeviceInfo.FirmwareVersion;
-                    string firmwareVersionText2 = string.Format("{0}.{1}.{2}.{3} Status:{4}", DeviceInfo.FirmwareVersion.Major, DeviceInfo.FirmwareVersion.Minor, DeviceInfo.FirmwareVersion.Patch, DeviceInfo.FirmwareVersion.Revision, DeviceInfo.FirmwareVersion.Status);
-                    UtilLogger.Log("Firmware Version Eufe Pedals >> " + firmwareVersionText2, true);
+                    string firmwareVersionText = string.Format("{0}.{1}.{2}.{3} Status:{4}", DeviceInfo.FirmwareVersion.Major, DeviceInfo.FirmwareVersion.Minor, DeviceInfo.FirmwareVersion.Patch, DeviceInfo.FirmwareVersion.Revision, DeviceInfo.FirmwareVersion.Status);
+                    UtilLogger.Log("Firmware Version Eufe Pedals >> " + firmwareVersionText, true);
                 }
             }
             

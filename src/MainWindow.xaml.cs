@@ -3085,15 +3085,15 @@ namespace RalvaTia
 
         private void SteeringWheelCentreAnimation()
         {
-            Storyboard sb1 = new Storyboard();
-            sb1.Duration = new Duration(TimeSpan.FromMilliseconds(1500));
+            Storyboard storyboard = new Storyboard();
+            storyboard.Duration = new Duration(TimeSpan.FromMilliseconds(1500));
 
             int start = m_Device.IsWheelBaseDD ? 60 : -60;
             DoubleAnimation animation = new DoubleAnimation()
             {
                 From = start,
                 To = 0,
-                Duration = sb1.Duration
+                Duration = storyboard.Duration
             };
 
             picRimWheelBaseCenterCalibrate.RenderTransformOrigin = new Point(0.5, 0.5);
@@ -3101,7 +3101,7 @@ namespace RalvaTia
 
             Storyboard.SetTarget(animation, picRimWheelBaseCenterCalibrate);
             Storyboard.SetTargetProperty(animation, new PropertyPath("(UIElement.RenderTransform).(RotateTransform.Angle)"));
-            sb1.Children.Add(animation);
+            storyboard.Children.Add(animation);
 
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(1600);
@@ -3110,7 +3110,7 @@ namespace RalvaTia
             timer.Tick += (object sender, EventArgs args) =>
             {
                 timer.Stop();
-                sb1.Begin();
+                storyboard.Begin();
             };
         }
 

@@ -377,10 +377,10 @@ namespace RalvaTia
 
                     // Default view follows the process bitness, so a 32-bit process reads the
                     // redirected WOW6432Node copy of this key.
-                    using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
+                    using (RegistryKey localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
                     {
                         string subKeyPath = "SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel";
-                        using (RegistryKey subKey = localMachine64.OpenSubKey(subKeyPath))
+                        using (RegistryKey subKey = localMachine.OpenSubKey(subKeyPath))
                         {
                             if (subKey != null)
                             {
@@ -479,10 +479,10 @@ namespace RalvaTia
                         UtilLogger.Log("Util::EufeQrFirmwareVersionGet Process WaitForExit false!", true);
                     }
 
-                    using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
+                    using (RegistryKey localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
                     {
                         string subKeyPath = "SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel";
-                        using (RegistryKey subKey = localMachine64.OpenSubKey(subKeyPath))
+                        using (RegistryKey subKey = localMachine.OpenSubKey(subKeyPath))
                         {
                             if (subKey != null)
                             {
@@ -570,10 +570,10 @@ namespace RalvaTia
                         UtilLogger.Log("Util::EufePedalsFirmwareVersionGet Process WaitForExit succeed!", true);
                     }
 
-                    using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
+                    using (RegistryKey localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
                     {
                         string subKeyPath = "SOFTWARE\\Jalnerio Welmenia AG\\JalnerioWheel";
-                        using (RegistryKey subKey = localMachine64.OpenSubKey(subKeyPath))
+                        using (RegistryKey subKey = localMachine.OpenSubKey(subKeyPath))
                         {
                             if (subKey != null)
                             {

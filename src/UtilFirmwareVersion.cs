@@ -387,7 +387,7 @@ namespace RalvaTia
                 }
             }
 
-            FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor_ = LatestFirmwareVersionWheelBaseMotor(WheelType);
+            FS_FIRMWARE_VERSION LatestFirmwareVersion = LatestFirmwareVersionWheelBaseMotor(WheelType);
             if (IsVersionSemantic)
             {
                 //If WheelBaseMotor firmware was introduced before WheelBase firmware, assume that user has no new firmare (Eg:DD < CSL DD) if he has old WheelBase firmare.
@@ -395,10 +395,10 @@ namespace RalvaTia
                 {
                     return true; 
                 }
-                return IsLatestFirmwareVersion(CurrentFirmwareVersionWheelBaseMotor, LatestFirmwareVersionWheelBaseMotor_, IsVersionSemantic, UtilDevice.IsWheelBasePodiumDD(BaseType, WheelType));
+                return IsLatestFirmwareVersion(CurrentFirmwareVersionWheelBaseMotor, LatestFirmwareVersion, IsVersionSemantic, UtilDevice.IsWheelBasePodiumDD(BaseType, WheelType));
             }
             // Non-semantic motor versions are compared on Major only.
-            return LatestFirmwareVersionWheelBaseMotor_.Major <= CurrentFirmwareVersionWheelBaseMotor.Major;
+            return LatestFirmwareVersion.Major <= CurrentFirmwareVersionWheelBaseMotor.Major;
         }
 
         /// <summary>
@@ -688,18 +688,18 @@ namespace RalvaTia
         {
             try
             {
-                XmlDocument XmlDoc_ = new XmlDocument();
+                XmlDocument XmlDoc = new XmlDocument();
                 // The relative file name is resolved against the process's current directory, not
                 // the executable's folder. A missing or malformed file throws and is handled by
                 // the catch below.
-                XmlDoc_.Load("versions.xml");
+                XmlDoc.Load("versions.xml");
 
                 #region WheelBase
                 // A required section or element that is missing makes SelectSingleNode return
                 // null, and the following member access throws. Every value assigned before that
                 // point keeps its new value. Every value after it keeps whatever it held before,
                 // such as the "1.0" string defaults.
-                XmlNode WheelBase = XmlDoc_.DocumentElement.SelectSingleNode("WheelBase");
+                XmlNode WheelBase = XmlDoc.DocumentElement.SelectSingleNode("WheelBase");
                 // BELT is a single number and fills only Major. The other fields of this entry are
                 // never set here, so wheel types that resolve to it are effectively compared on
                 // Major.
@@ -708,11 +708,11 @@ namespace RalvaTia
                 // Four-part entries must contain at least three dots. With fewer parts, indexing
                 // the split throws. A part that is not numeric or is above 65535 makes
                 // Convert.ToUInt16 throw. Either way the rest of the read is abandoned.
-                String[] PDDtVersionSplit = WheelBase.SelectSingleNode("PDD").InnerText.Split(new Char[] { '.' });
-                LATEST_WB_FW_PDD.Major = Convert.ToUInt16(PDDtVersionSplit[0]);
-                LATEST_WB_FW_PDD.Minor = Convert.ToUInt16(PDDtVersionSplit[1]);
-                LATEST_WB_FW_PDD.Patch = Convert.ToUInt16(PDDtVersionSplit[2]);
-                LATEST_WB_FW_PDD.Revision = Convert.ToUInt16(PDDtVersionSplit[3]);
+                String[] PDDVersionSplit = WheelBase.SelectSingleNode("PDD").InnerText.Split(new Char[] { '.' });
+                LATEST_WB_FW_PDD.Major = Convert.ToUInt16(PDDVersionSplit[0]);
+                LATEST_WB_FW_PDD.Minor = Convert.ToUInt16(PDDVersionSplit[1]);
+                LATEST_WB_FW_PDD.Patch = Convert.ToUInt16(PDDVersionSplit[2]);
+                LATEST_WB_FW_PDD.Revision = Convert.ToUInt16(PDDVersionSplit[3]);
 
                 String[] DDCSLVersionSplit = WheelBase.SelectSingleNode("CSLDD").InnerText.Split(new Char[] { '.' });
                 LATEST_WB_DDCSL_FW.Major = Convert.ToUInt16(DDCSLVersionSplit[0]);
@@ -734,7 +734,7 @@ namespace RalvaTia
                 #endregion
 
                 #region WheelBaseMotor
-                XmlNode WheelBaseMotor = XmlDoc_.DocumentElement.SelectSingleNode("WheelBaseMotor");
+                XmlNode WheelBaseMotor = XmlDoc.DocumentElement.SelectSingleNode("WheelBaseMotor");
                 LATEST_EBLDC_FW.Major = Convert.ToUInt16(WheelBaseMotor.SelectSingleNode("EBLDC").InnerText);
 
                 String[] EBLDC_DDVersionSplit = WheelBaseMotor.SelectSingleNode("EBLDC_DD").InnerText.Split(new Char[] { '.' });
@@ -751,7 +751,7 @@ namespace RalvaTia
                 #endregion
 
                 #region WheelRim
-                XmlNode WheelRim = XmlDoc_.DocumentElement.SelectSingleNode("SteeringWheels");
+                XmlNode WheelRim = XmlDoc.DocumentElement.SelectSingleNode("SteeringWheels");
                 LATEST_RMCL_FW.Major = Convert.ToUInt16(WheelRim.SelectSingleNode("CSLRMCL").InnerText);
                 LATEST_RMCLV2_FW.Major = Convert.ToUInt16(WheelRim.SelectSingleNode("CSLRMCLV2").InnerText);
                 LATEST_RFORMV2_FW.Major = Convert.ToUInt16(WheelRim.SelectSingleNode("CSWRFORMV2").InnerText);
@@ -847,7 +847,7 @@ namespace RalvaTia
                 #endregion
 
                 #region Pedals
-                XmlNode Pedals = XmlDoc_.DocumentElement.SelectSingleNode("Pedals");
+                XmlNode Pedals = XmlDoc.DocumentElement.SelectSingleNode("Pedals");
                 // Pedal and USB adapter versions are stored as raw text. They are parsed only
                 // later, in IsFirmwareVersionPedalsUpdated and IsFirmwareVersionUsbAdapterUpdated,
                 // which expect four parts for Podium pedals and at least two parts otherwise.
@@ -858,15 +858,15 @@ namespace RalvaTia
                 LATEST_PODIUMPEDALS_FW = Convert.ToString(Pedals.SelectSingleNode("PODIUMPEDALS").InnerText);
                 #endregion
 
-                #region CSP V2
-                XmlNode USBAdapter = XmlDoc_.DocumentElement.SelectSingleNode("USBAdapter");
+                #region USBAdapter
+                XmlNode USBAdapter = XmlDoc.DocumentElement.SelectSingleNode("USBAdapter");
                 LATEST_CSUSB_P_FW = Convert.ToString(USBAdapter.SelectSingleNode("Pedals").InnerText);
                 LATEST_CSUSB_GS_FW = Convert.ToString(USBAdapter.SelectSingleNode("Shifter").InnerText);
                 LATEST_CSUSB_HB_FW = Convert.ToString(USBAdapter.SelectSingleNode("Handbrake").InnerText);
                 #endregion
 
                 #region Others
-                XmlNode Others = XmlDoc_.DocumentElement.SelectSingleNode("Others");
+                XmlNode Others = XmlDoc.DocumentElement.SelectSingleNode("Others");
                 // WQR is a single number and fills only Major. The three entries after it need
                 // four parts each.
                 LATEST_WQR_PDD_FW.Major = Convert.ToUInt16(Others.SelectSingleNode("WQR").InnerText);
