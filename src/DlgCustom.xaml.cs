@@ -165,7 +165,7 @@ namespace RalvaTia
       }
       catch (Exception ex)
       {
-        UtilLogger.Log("DlgCustom::PrivateLaunchBrowser_Click failed!" + ex.Message.ToString(), true);
+        UtilLogger.Log("DlgCustom::PrivateLaunchBrowser_Click failed!" + ex.Message, true);
       }
     }
   }

@@ -288,9 +288,7 @@ namespace RalvaTia
         iDelayToProceed = 0;
       }
 
-      DlgCustom dlgCustom = null;
-
-        dlgCustom = new DlgCustom(Header, Content, iMessageBoxButton, iDelayToProceed, MessageLevel);
+      DlgCustom dlgCustom = new DlgCustom(Header, Content, iMessageBoxButton, iDelayToProceed, MessageLevel);
 
       dlgCustom.Owner = winOwner;
       dlgCustom.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -299,7 +297,7 @@ namespace RalvaTia
 
       // Copied out after the dialog closes; true means no button was pressed.
       IsXCancelButtonPressed = dlgCustom.IsXCancelButtonPressed;
-      return result == true ? true : false;
+      return result == true;
     }
 
     public bool UpdatePromptShow(Window winOwner, string Header, string Content, int iMessageBoxButton, int iDelayToProceed, out bool bSaveTuningMenu, bool hasMultiTLC, bool bFanWarningShow, int MessageLevel, bool bShowTuningMenuReload = true)
@@ -309,17 +307,15 @@ namespace RalvaTia
         iDelayToProceed = 0;
       }
 
-      DlgUpdatePrompt dlgCustom = null;
+      DlgUpdatePrompt dlgUpdatePrompt = new DlgUpdatePrompt(Header, Content, iMessageBoxButton, iDelayToProceed, MessageLevel, hasMultiTLC, bFanWarningShow, bShowTuningMenuReload);
 
-      dlgCustom = new DlgUpdatePrompt(Header, Content, iMessageBoxButton, iDelayToProceed, MessageLevel, hasMultiTLC, bFanWarningShow, bShowTuningMenuReload);
-
-      dlgCustom.Owner = winOwner;
-      dlgCustom.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+      dlgUpdatePrompt.Owner = winOwner;
+      dlgUpdatePrompt.WindowStartupLocation = WindowStartupLocation.CenterOwner;
       System.Media.SystemSounds.Exclamation.Play();
-      bool? result = dlgCustom.ShowDialog();
+      bool? result = dlgUpdatePrompt.ShowDialog();
       // Read after the dialog has closed.
-      bSaveTuningMenu = dlgCustom.bReloadTuningMenu;
-      return result == true ? true : false;
+      bSaveTuningMenu = dlgUpdatePrompt.bReloadTuningMenu;
+      return result == true;
     }
 
     /// <summary>

@@ -331,7 +331,7 @@ namespace RalvaTia
         public bool IsWheelRimButtonModuleConnected
         {
             // Any module type other than UNITIALIZED counts as connected.
-            get { return m_DeviceWheelBaseInfo.u.Wheel.WheelExtInfo.SteeringWheelModuleType == JalnerioSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.UNITIALIZED ? false : true; }
+            get { return m_DeviceWheelBaseInfo.u.Wheel.WheelExtInfo.SteeringWheelModuleType != JalnerioSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.UNITIALIZED; }
         }
 
         public bool IsWheelRimButtonModuleCompatible
@@ -351,7 +351,7 @@ namespace RalvaTia
 
         public bool IsWheelRimVideoUpdateCapable
         {
-            get { return m_DeviceWheelBaseInfo.u.Wheel.SteeringWheelType == JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT ? true : false; }
+            get { return m_DeviceWheelBaseInfo.u.Wheel.SteeringWheelType == JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT; }
         }
 
         public bool IsWheelRimVideoConnected
@@ -1306,7 +1306,7 @@ namespace RalvaTia
             // TM_SETUP_SIMPLIFIED.
             m_IsSimplifiedMode = (isStandard == true) ? (int)JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU.TM_SETUP_DEFAULT : (int)JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU.TM_SETUP_SIMPLIFIED;
 
-            m_IsPrevAutoSetupAvailable = (JalnerioSdkLibAdapter.FSTmIsAutoSetupAvailable(m_pCmdTuningMenu, ref autoSetupStatus) != 0) ? true : false;
+            m_IsPrevAutoSetupAvailable = JalnerioSdkLibAdapter.FSTmIsAutoSetupAvailable(m_pCmdTuningMenu, ref autoSetupStatus) != 0;
             UtilLogger.Log("JalnerioDevice::WheelTuningSave prev AutoSetupAvailable:" + m_IsPrevAutoSetupAvailable.ToString(), true);
 
             IntPtr tmDataPtr = IntPtr.Zero;
@@ -1370,7 +1370,7 @@ namespace RalvaTia
             }
 
             Int32 autoSetupStatus = 0;
-            Boolean isCurrentAutoSetupAvailable = (JalnerioSdkLibAdapter.FSTmIsAutoSetupAvailable(m_pCmdTuningMenu, ref autoSetupStatus) != 0) ? true : false;
+            Boolean isCurrentAutoSetupAvailable = JalnerioSdkLibAdapter.FSTmIsAutoSetupAvailable(m_pCmdTuningMenu, ref autoSetupStatus) != 0;
             UtilLogger.Log("JalnerioDevice::WheelTuningSave curr AutoSetupAvailable:" + isCurrentAutoSetupAvailable.ToString(), true);
 
             IntPtr tmDataPtr = IntPtr.Zero;
@@ -1661,7 +1661,7 @@ namespace RalvaTia
         /// </summary>
         public void EufeUsbSwVersionGet(int target = 0)
         {
-            if (target == 0 || (int)FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_UPDATE == target)
+            if (target == 0 || FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_UPDATE == target)
             {
                 JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION EufeSwFirmwareVersion = new JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION();
                 if (Util.EufeSwFirmwareVersionGet(ref EufeSwFirmwareVersion, false, false, true))
@@ -1673,7 +1673,7 @@ namespace RalvaTia
                 }
             }
 
-            if (target == 0 || (int)FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_VIDEO_UPDATE == target)
+            if (target == 0 || FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_VIDEO_UPDATE == target)
             {
                 JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION EufeSwFirmwareVersion = new JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION();
                 if (Util.EufeSwFirmwareVersionGet(ref EufeSwFirmwareVersion, false, true))

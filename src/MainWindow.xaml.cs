@@ -1234,18 +1234,18 @@ namespace RalvaTia
         {
             if (null == uriPicInstruction)
             {
-                return (int)FirmwareManager.DISPLAY_INSTRUCTION.NONE;
+                return FirmwareManager.DISPLAY_INSTRUCTION.NONE;
             }
             else if (uriPicInstruction.OriginalString.Contains("XBO"))
             {
-                return (int)FirmwareManager.DISPLAY_INSTRUCTION.MODE_SWITCH_XB;
+                return FirmwareManager.DISPLAY_INSTRUCTION.MODE_SWITCH_XB;
             }
             else if (uriPicInstruction.OriginalString.Contains("TIP_PS4_TO_PC_MODE_CSL"))
             {
-                return (int)FirmwareManager.DISPLAY_INSTRUCTION.MODE_SWITCH_PS;
+                return FirmwareManager.DISPLAY_INSTRUCTION.MODE_SWITCH_PS;
             }
 
-            return (int)FirmwareManager.DISPLAY_INSTRUCTION.NONE;
+            return FirmwareManager.DISPLAY_INSTRUCTION.NONE;
         }
 
         private int PrivateStepWheelBaseConsoleCheck(int iWaitDeviceConnectionCheck = 2)
@@ -1308,9 +1308,8 @@ namespace RalvaTia
                     }
                     else
                     {
-                        string bufMsg = "";
                         m_FirmwareManager.CustomMessageBoxShow(this, "Steering wheel is not attached.",
-                            "Please attach a steering wheel now to perform center calibration." + bufMsg + "\n\n" +
+                            "Please attach a steering wheel now to perform center calibration.\n\n" +
                             "Click 'OK' after a steering wheel has been attached.\n\n",
                             DlgCustom.CUSTOM_MESSAGEBOX_BUTTON.OK, 0, 0, ref IsXCancelButtonPressed);
                         WheelBaseConnectionCheck();
@@ -1573,9 +1572,7 @@ namespace RalvaTia
                 txtMotorSensorCalibrateStatus.Text = "";
                 btnMotorSensorCalibrate.Visibility = Visibility.Visible;
                 btnMotorSensorCalibrate.IsEnabled = true;
-                DoubleAnimation animation = new DoubleAnimation();
-                animation = null;
-                pbrMotorSensorCalibrate.BeginAnimation(ProgressBar.ValueProperty, animation);
+                pbrMotorSensorCalibrate.BeginAnimation(ProgressBar.ValueProperty, null);
                 pbrMotorSensorCalibrate.Visibility = Visibility.Visible;
                 pbrMotorSensorCalibrate.Value = 0;
 
@@ -2497,7 +2494,7 @@ namespace RalvaTia
                 WheelBaseConnectionCheck();
             }
 
-            bool recoveryMode = (m_Device.IsWheelRimConnected || m_Device.IsWheelRimVideoConnected) ? false : true;
+            bool recoveryMode = !(m_Device.IsWheelRimConnected || m_Device.IsWheelRimVideoConnected);
             if (recoveryMode)
             {
                 string message = "This feature will try to recover the steering wheel and is only meant for cases where it is not working after a firmware update or appears to be bricked.\n\n";
@@ -3176,10 +3173,7 @@ namespace RalvaTia
 
         private void btnDowngradeFirmware_Click(object sender, RoutedEventArgs e)
         {
-            DlgDowngradeSelection dlgDowngradeSelection = null;
-
-
-            dlgDowngradeSelection = new DlgDowngradeSelection();
+            DlgDowngradeSelection dlgDowngradeSelection = new DlgDowngradeSelection();
             dlgDowngradeSelection.Owner = this;
             dlgDowngradeSelection.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             System.Media.SystemSounds.Question.Play();
@@ -3248,7 +3242,7 @@ namespace RalvaTia
             {
                 string bentleyVideoVersion = m_WebUpdate.BentleyVideoVersion;
                 FS_FIRMWARE_VERSION latestFingerPrint = new FS_FIRMWARE_VERSION();
-                string[] versionListStr = bentleyVideoVersion.ToString().Trim('\0').Split(new char[] { '.' });
+                string[] versionListStr = bentleyVideoVersion.Trim('\0').Split(new char[] { '.' });
                 if (4 <= versionListStr.Length)
                 {
                     latestFingerPrint.Major = Convert.ToUInt16(versionListStr[0]);

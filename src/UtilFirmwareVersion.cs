@@ -851,18 +851,18 @@ namespace RalvaTia
                 // Pedal and USB adapter versions are stored as raw text. They are parsed only
                 // later, in IsFirmwareVersionPedalsUpdated and IsFirmwareVersionUsbAdapterUpdated,
                 // which expect four parts for Podium pedals and at least two parts otherwise.
-                LATEST_CSPV3_FW = Convert.ToString(Pedals.SelectSingleNode("CSPV3").InnerText);
-                LATEST_CSLP_FW = Convert.ToString(Pedals.SelectSingleNode("CSLEPLC").InnerText);
-                LATEST_CSLP_LCK_FW = Convert.ToString(Pedals.SelectSingleNode("CSLP_LCK").InnerText);
-                LATEST_CSL_EP_V2_FW = Convert.ToString(Pedals.SelectSingleNode("CSL_EP_V2").InnerText);
-                LATEST_PODIUMPEDALS_FW = Convert.ToString(Pedals.SelectSingleNode("PODIUMPEDALS").InnerText);
+                LATEST_CSPV3_FW = Pedals.SelectSingleNode("CSPV3").InnerText;
+                LATEST_CSLP_FW = Pedals.SelectSingleNode("CSLEPLC").InnerText;
+                LATEST_CSLP_LCK_FW = Pedals.SelectSingleNode("CSLP_LCK").InnerText;
+                LATEST_CSL_EP_V2_FW = Pedals.SelectSingleNode("CSL_EP_V2").InnerText;
+                LATEST_PODIUMPEDALS_FW = Pedals.SelectSingleNode("PODIUMPEDALS").InnerText;
                 #endregion
 
                 #region USBAdapter
                 XmlNode USBAdapter = XmlDoc.DocumentElement.SelectSingleNode("USBAdapter");
-                LATEST_CSUSB_P_FW = Convert.ToString(USBAdapter.SelectSingleNode("Pedals").InnerText);
-                LATEST_CSUSB_GS_FW = Convert.ToString(USBAdapter.SelectSingleNode("Shifter").InnerText);
-                LATEST_CSUSB_HB_FW = Convert.ToString(USBAdapter.SelectSingleNode("Handbrake").InnerText);
+                LATEST_CSUSB_P_FW = USBAdapter.SelectSingleNode("Pedals").InnerText;
+                LATEST_CSUSB_GS_FW = USBAdapter.SelectSingleNode("Shifter").InnerText;
+                LATEST_CSUSB_HB_FW = USBAdapter.SelectSingleNode("Handbrake").InnerText;
                 #endregion
 
                 #region Others

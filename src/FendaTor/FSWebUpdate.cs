@@ -50,7 +50,7 @@ namespace FendaTor
 				}
 				catch (Exception ee)
 				{
-					UtilLogger.Log("FSWebUpdate::NewVersionCheck [1] | Message: " + ee.Message.ToString() + " From: " + ee.TargetSite?.ToString() + " HResult " + ee.HResult.ToString(), true);					
+					UtilLogger.Log("FSWebUpdate::NewVersionCheck [1] | Message: " + ee.Message + " From: " + ee.TargetSite?.ToString() + " HResult " + ee.HResult.ToString(), true);					
 				}
 				webClient.Dispose();
 
@@ -74,7 +74,7 @@ namespace FendaTor
 				}
 				catch (Exception ee)
 				{
-					UtilLogger.Log("FSWebUpdate::NewVersionCheck [2] | Message: " + ee.Message.ToString() + " From: " + ee.TargetSite?.ToString() + " HResult " + ee.HResult.ToString(), true);					
+					UtilLogger.Log("FSWebUpdate::NewVersionCheck [2] | Message: " + ee.Message + " From: " + ee.TargetSite?.ToString() + " HResult " + ee.HResult.ToString(), true);					
 				}
 
 				IsOnlineUpdateChecked = true;
