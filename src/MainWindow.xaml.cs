@@ -144,7 +144,7 @@ namespace RalvaTia
             bool bIsDeviceWheelBaseFound = false;
 
             bool bIsDevicePedalsFound = false;
-            bool[] bIsDeviceUsbAdapterFound = new bool[3] { false, false, false };
+            bool[] bIsDeviceUsbAdapterFound = new bool[UtilFirmwareVersion.MAX_USB_ADAPTER];
 
             m_Device.Enumerate(ref bIsDeviceWheelBaseFound, ref bIsDevicePedalsFound, ref bIsDeviceUsbAdapterFound);
 
@@ -1939,7 +1939,7 @@ namespace RalvaTia
             UtilLogger.Log("PrivateStepUsbAdapterUpdate >>", true);
             bool bUpdaterStarted = true;
             WaitScreenDisplay(true);
-            for (int adapterIndex = 0; adapterIndex < 3; adapterIndex++)
+            for (int adapterIndex = 0; adapterIndex < UtilFirmwareVersion.MAX_USB_ADAPTER; adapterIndex++)
             {
                 if (m_Device.IsFirmwareVersionUsbAdapterUpdated(adapterIndex))
                 {
@@ -2736,7 +2736,7 @@ namespace RalvaTia
                 return;
             }
             m_Device.WheelDebugDataReportTrigger();
-            bool[] bIsDeviceUsbAdapterFound = new bool[3] { false, false, false };
+            bool[] bIsDeviceUsbAdapterFound = new bool[UtilFirmwareVersion.MAX_USB_ADAPTER];
 
             DisplayInfoUpdate(true, m_Device.IsPedalsConnected, bIsDeviceUsbAdapterFound);
         }
@@ -3051,7 +3051,7 @@ namespace RalvaTia
             BmeFirmwareVersionBugCheck();
             if (m_Device.HasWheelSettingsChanged())
             {
-                bool[] bIsDeviceUsbAdapterFound = new bool[3] { false, false, false };
+                bool[] bIsDeviceUsbAdapterFound = new bool[UtilFirmwareVersion.MAX_USB_ADAPTER];
 
                 DisplayInfoUpdate(true, m_Device.IsPedalsConnected, bIsDeviceUsbAdapterFound);
             }
@@ -3230,7 +3230,7 @@ namespace RalvaTia
                 m_Device.EufeUsbSwVersionGet(target);
             }
 
-            bool[] bIsDeviceUsbAdapterFound = new bool[3] { false, false, false };
+            bool[] bIsDeviceUsbAdapterFound = new bool[UtilFirmwareVersion.MAX_USB_ADAPTER];
 
             DisplayInfoUpdate(m_Device.IsWheelBaseConnected, m_Device.IsPedalsConnected, bIsDeviceUsbAdapterFound);
         }
