@@ -23,7 +23,6 @@ namespace RalvaTia
         private int m_CurrentPage = 1;
         private int MAX_PAGE = 3;
 
-        public delegate void DelegatePBMWFirmwareUpdateFinished();
         public event DelegatePBMWFirmwareUpdateFinished EvtPBMWFirmwareUpdateFinished;
 
         public pagePBMWFirmwareUpdate(Frame Container)

@@ -17,10 +17,8 @@ namespace RalvaTia
         private int m_CurrentPage = 1;
         private int MAX_PAGE = 3;
 
-        public delegate void DelegatePSWBENTFirmwareUpdateFinished();
         public event DelegatePSWBENTFirmwareUpdateFinished EvtPSWBENTFirmwareUpdateFinished;
 
-        public delegate void DelegatePSWBENTFirmwareUpdateCancelled();
         public event DelegatePSWBENTFirmwareUpdateCancelled EvtPSWBENTFirmwareUpdateCancelled;
 
         public pagePSWBENTFirmwareUpdate(Frame Container)
