@@ -25,18 +25,18 @@ namespace RalvaTia
         // the GUID as an interface class. Initialize's result is ignored; if it fails,
         // EnumInterfaces sees a zero handle and returns false. Otherwise the result is true as
         // soon as any path was read.
-        var FSSetupApiDeviceInfoSet     = new FSSetupApiDeviceInfoSet();
+        var deviceInfoSet               = new FSSetupApiDeviceInfoSet();
         bool bResult                    = false;
 
         // initialize device info for specified device class
-        FSSetupApiDeviceInfoSet.Initialize(GuidSetupClass, (Win32.DIGCF_PRESENT | Win32.DIGCF_DEVICEINTERFACE));
+        deviceInfoSet.Initialize(GuidSetupClass, (Win32.DIGCF_PRESENT | Win32.DIGCF_DEVICEINTERFACE));
 
         // enumerate over device interfaces within given device class
         // this will fill devicePathName array 
-        bResult = FSSetupApiDeviceInfoSet.EnumInterfaces(ref devicePathName);
+        bResult = deviceInfoSet.EnumInterfaces(ref devicePathName);
 
         // destroy device info for specified device class
-        FSSetupApiDeviceInfoSet.Destroy();
+        deviceInfoSet.Destroy();
 
         return bResult;
     }
